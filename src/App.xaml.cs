@@ -118,9 +118,13 @@ namespace XPSTOPDF
                 else if (args[itmp].StartsWith("-resolution="))
                 {
                     argString = args[itmp].Substring(12);
-                    // int.Parse throws on a non-numeric value. In-range values are clamped to
-                    // 96..1200, so 50 becomes 96 and 2000 becomes 1200.
-                    resolutionVal = int.Parse(argString);
+                    // A value that is not a number keeps the current resolution, which starts at
+                    // 300. Numbers are clamped to 96..1200, so 50 becomes 96 and 2000 becomes 1200.
+                    int parsedVal;
+                    if (int.TryParse(argString, out parsedVal))
+                    {
+                        resolutionVal = parsedVal;
+                    }
                     if (resolutionVal < 96)
                     {
                         resolutionVal = 96;

@@ -157,9 +157,16 @@ namespace XPSTOPDF
             this.Cursor = System.Windows.Input.Cursors.Arrow;
 
             // Saving happens only after every listed file has been handed over.
-            parentWindow.mergeDocument.Save(fileName);
-
-            button1.Content = "Completed";
+            try
+            {
+                parentWindow.mergeDocument.Save(fileName);
+                button1.Content = "Completed";
+            }
+            catch (Exception ex)
+            {
+                // For example, the PDF is open in a viewer, or no listed file could be converted.
+                MessageBox.Show(this, "Could not save " + fileName + "\n\n" + ex.Message, "XPS To PDF Converter", MessageBoxButton.OK, MessageBoxImage.Error);
+            }
             label2.Visibility = System.Windows.Visibility.Hidden;
             progressBar1.Visibility = System.Windows.Visibility.Hidden;
             this.IsEnabled = true;

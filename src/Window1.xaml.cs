@@ -36,8 +36,8 @@ namespace XPSTOPDF
         }
 
         /// <summary>
-        /// Writes the pages of one XPS file into a new PDF. Returns false, with nothing written,
-        /// when the XPS file cannot be converted.
+        /// Writes the pages of one XPS file into a new PDF. Returns false, after a message box,
+        /// when the XPS file cannot be converted or the PDF cannot be saved.
         /// </summary>
         public bool CommandLineConvert(string inFileName, string outFileName)
         {
@@ -47,7 +47,16 @@ namespace XPSTOPDF
             {
                 return false;
             }
-            document.Save(outFileName);
+            try
+            {
+                document.Save(outFileName);
+            }
+            catch (Exception ex)
+            {
+                // For example, the PDF is open in a viewer, or the XPS file has no pages.
+                MessageBox.Show(this, "Could not save " + outFileName + "\n\n" + ex.Message, "XPS To PDF Converter", MessageBoxButton.OK, MessageBoxImage.Error);
+                return false;
+            }
             return true;
         }
 
