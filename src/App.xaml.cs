@@ -64,11 +64,6 @@ namespace XPSTOPDF
             stretchModeVal = 0;
 
 
-            string strTitle = "";
-            string strAuthor = "";
-            string strKeywords = "";
-            string strSubject = "";
-
             int found_input = 0;
             int found_output = 0;
 
@@ -89,30 +84,23 @@ namespace XPSTOPDF
                 }
                 else if (args[itmp].StartsWith("-doctitle="))
                 {
-                    strTitle = args[itmp].Substring(10);
-                    mainwin.docStrTitle = strTitle;
+                    mainwin.docStrTitle = args[itmp].Substring(10);
                 }
                 else if (args[itmp].StartsWith("-docauthor="))
                 {
-                    strAuthor = args[itmp].Substring(11);
-                    mainwin.docStrAuthor = strAuthor;
+                    mainwin.docStrAuthor = args[itmp].Substring(11);
                 }
                 else if (args[itmp].StartsWith("-docapplication="))
                 {
-                    // Despite the local's name, this value is the creator/application string, not
-                    // the keywords.
-                    strKeywords = args[itmp].Substring(16);
-                    mainwin.docStrCreator = strKeywords;
+                    mainwin.docStrCreator = args[itmp].Substring(16);
                 }
                 else if (args[itmp].StartsWith("-docsubject="))
                 {
-                    strSubject = args[itmp].Substring(12);
-                    mainwin.docStrSubject = strSubject;
+                    mainwin.docStrSubject = args[itmp].Substring(12);
                 }
                 else if (args[itmp].StartsWith("-dockeywords="))
                 {
-                    strKeywords = args[itmp].Substring(13);
-                    mainwin.docStrKeywords = strKeywords;
+                    mainwin.docStrKeywords = args[itmp].Substring(13);
                 }
 
                 else if (args[itmp].StartsWith("-resolution="))
