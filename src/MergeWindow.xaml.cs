@@ -185,9 +185,7 @@ namespace XPSTOPDF
             ofd.Filter = "Project Files (*.xps)|*.xps";
             ofd.Multiselect = true;
             {
-                Nullable<bool> on = ofd.ShowDialog();
-
-                if (on == true)
+                if (ofd.ShowDialog() == true)
                 {
                     // Duplicates are found by exact, case-sensitive comparison, so the same path
                     // typed with different casing is added twice.
@@ -197,7 +195,7 @@ namespace XPSTOPDF
                         int n = listView1.Items.Count;
                         for (int i = 0; i < n; i++)
                         {
-                            if (listView1.Items[i].ToString() == name.ToString())
+                            if (listView1.Items[i].ToString() == name)
                             {
                                 c = 1;
                                 break;
@@ -205,7 +203,7 @@ namespace XPSTOPDF
                         }
                         if (c == 0)
                         {
-                            listView1.Items.Add(name.ToString());
+                            listView1.Items.Add(name);
                         }
                     }
                 }
